@@ -1,0 +1,28 @@
+#!/usr/bin/env bash
+# Builds Market Update and runs its tests, or starts it, under Mono, with the replacement of the
+# USDA Market News web server (stubs/server.py) answering as the HTTP proxy.
+#   bash run.sh test     installs what is missing (apt-get, as root), builds and runs the tests
+#   bash run.sh start    builds and starts the program (under Xvfb where there is no display)
+cd "$(dirname "$0")"
+PORT=${PORT:-8765}
+
+if ! command -v mono >/dev/null || ! command -v xvfb-run >/dev/null; then
+	apt-get update && DEBIAN_FRONTEND=noninteractive apt-get install -y mono-devel \
+		libmono-system-windows-forms4.0-cil xvfb xauth || exit 1
+fi
+
+python3 stubs/server.py "$PORT" & server=$!
+trap 'kill $server 2>/dev/null' EXIT
+for i in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/$PORT) 2>/dev/null && break; sleep 0.1; done
+export http_proxy=http://127.0.0.1:$PORT
+
+case "$1" in
+	test)
+		MONO_REGISTRY_PATH=$(mktemp -d) xvfb-run -a dotnet test tests/Tests.csproj ;;
+	start)
+		dotnet build 002_MarketUpdate/MarketUpdate.csproj || exit 1
+		[ -n "$DISPLAY" ] || xvfb="xvfb-run -a"
+		$xvfb mono 002_MarketUpdate/bin/Debug/net48/MarketUpdate.exe ;;
+	*)
+		echo "usage: bash run.sh test|start"; exit 2 ;;
+esac
