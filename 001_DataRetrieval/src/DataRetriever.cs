@@ -383,15 +383,17 @@ namespace DataRetrieval
 								if (numCols[i] < 1)
 									numCols[i] = ((end - start) / 50);
 								
+								// Every report gets its cell, empty once its classes run out.
+								str += delimiter;
 								if (j == 0)
 								{
 									if (index[i] < reports[i].FeederSteersPrice.Count)
-										str += (delimiter + reports[i].FeederSteersPrice[index[i]].ToString());
+										str += reports[i].FeederSteersPrice[index[i]].ToString();
 								}
 								else
 								{
 									if (index[i] < reports[i].FeederHeifersPrice.Count)
-										str += (delimiter + reports[i].FeederHeifersPrice[index[i]].ToString());
+										str += reports[i].FeederHeifersPrice[index[i]].ToString();
 								}
 								// Move to the next class only on the last row of the current one.
 								// A zero width keeps the index fixed.
