@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using AxSHDocVw;
+using mshtml;
 using MarketUpdate;
 using Xunit;
 using ZendaRixAbout;
@@ -43,6 +44,21 @@ namespace Tests
 		public MainFormTests(MainWindow window)
 		{
 			this.window = window;
+		}
+
+		[Fact]
+		public void StartShowsTheTableAndUpdateReplacesIt()
+		{
+			string page = window.Page;
+			Assert.StartsWith("<html>", page);
+			Assert.Contains("<td class='cities'>Cedar City</td><td class='cities'>Salina</td><td class='cities'>Smithfield</td><td class='cities'>Willard</td>", page);
+			Assert.StartsWith("Utah Cattle Market Update ", ((IHTMLDocument2)window.Browser.Document).title);
+
+			// File > Update Report downloads again and replaces the page.
+			object reports = Ui.Field<object>(window.Form, "reports");
+			window.Form.Menu.MenuItems[0].MenuItems[0].PerformClick();
+			Assert.NotSame(reports, Ui.Field<object>(window.Form, "reports"));
+			Assert.Equal(page, window.Page);
 		}
 
 		[Fact]
