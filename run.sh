@@ -18,7 +18,9 @@ export http_proxy=http://127.0.0.1:$PORT
 
 case "$1" in
 	test)
-		MONO_REGISTRY_PATH=$(mktemp -d) xvfb-run -a dotnet test tests/Tests.csproj ;;
+		dotnet build tests/Tests.csproj || exit 1
+		# Mono keeps the user's registry under $HOME/.mono: the tests get a home of their own.
+		HOME=$(mktemp -d) xvfb-run -a dotnet test --no-build tests/Tests.csproj ;;
 	start)
 		dotnet build 002_MarketUpdate/MarketUpdate.csproj || exit 1
 		[ -n "$DISPLAY" ] || xvfb="xvfb-run -a"

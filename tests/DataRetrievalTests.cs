@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using DataRetrieval;
+using Microsoft.Win32;
 using Xunit;
 
 namespace Tests
@@ -115,6 +116,29 @@ namespace Tests
 				Assert.Equal(string.Join(delimiter, new string[] {"", "850-900", "80.00", "", "79.00-83.50", ""}),
 					Array.Find(lines, delegate(string line) {return line.StartsWith(delimiter + "850-900");}));
 				Assert.Equal(string.Join(delimiter, new string[] {"", "", "60.00-72.50", "58.00-66.00", "59.00-70.00", "57.50-68.00"}), lines[lines.Length - 2]);
+			}
+		}
+
+		[Fact]
+		public void ProgramOptionsAreSavedToAndLoadedFromTheRegistry()
+		{
+			ProgramOptions.ShowLongDate = true;
+			ProgramOptions.TimeOut = 2500;
+			ProgramOptions.SaveProgramOptions();
+			ProgramOptions.ShowLongDate = false;
+			ProgramOptions.TimeOut = 1000;
+			try
+			{
+				Assert.Equal("True", Registry.CurrentUser.OpenSubKey(@"Software\ZendaRix Company\Market Update").GetValue("SHOWLONG"));
+				ProgramOptions.LoadProgramOptions();
+				Assert.True(ProgramOptions.ShowLongDate);
+				Assert.Equal(2500, ProgramOptions.TimeOut);
+			}
+			finally
+			{
+				ProgramOptions.ShowLongDate = false;
+				ProgramOptions.TimeOut = 1000;
+				ProgramOptions.SaveProgramOptions();
 			}
 		}
 	}
