@@ -15,7 +15,7 @@ namespace mshtml
 		void write(params object[] psarray);
 		void close();
 		string title {get; set;}
-		string url {get; set;}
+		string url {get;}
 		string protocol {get;}
 		bool execCommand(string cmdID, bool showUI, object value);
 	}
@@ -65,7 +65,6 @@ namespace mshtml
 		public string url
 		{
 			get {return urlText;}
-			set {urlText = value;}
 		}
 
 		/// <summary>The name of the URL's protocol</summary>
