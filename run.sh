@@ -14,17 +14,18 @@ fi
 python3 stubs/server.py "$PORT" & server=$!
 trap 'kill $server 2>/dev/null' EXIT
 for i in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/$PORT) 2>/dev/null && break; sleep 0.1; done
-export http_proxy=http://127.0.0.1:$PORT
+# Only the program and the tests go through the server; dotnet's own restore does not.
+proxy=http://127.0.0.1:$PORT
 
 case "$1" in
 	test)
 		dotnet build tests/Tests.csproj || exit 1
 		# Mono keeps the user's registry under $HOME/.mono: the tests get a home of their own.
-		HOME=$(mktemp -d) xvfb-run -a dotnet test --no-build tests/Tests.csproj ;;
+		HOME=$(mktemp -d) http_proxy=$proxy xvfb-run -a dotnet test --no-build tests/Tests.csproj ;;
 	start)
 		dotnet build 002_MarketUpdate/MarketUpdate.csproj || exit 1
 		[ -n "$DISPLAY" ] || xvfb="xvfb-run -a"
-		$xvfb mono 002_MarketUpdate/bin/Debug/net48/MarketUpdate.exe ;;
+		http_proxy=$proxy $xvfb mono 002_MarketUpdate/bin/Debug/net48/MarketUpdate.exe ;;
 	*)
 		echo "usage: bash run.sh test|start"; exit 2 ;;
 esac
