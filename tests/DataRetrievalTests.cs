@@ -79,6 +79,14 @@ namespace Tests
 			Assert.Equal(new object[] {"90.00-94.00"}, report.FeederHeifersPrice.ToArray());
 			// Heiferettes inside the Feeder Heifers section are found.
 			Assert.Equal("55.00-61.00", report.HeiferettesPrice);
+
+			// The last section ends the text, with or without its period.
+			foreach (string text in new string[] {"Heiferettes: 57.50-68.00", "Heiferettes: 57.50-68.00."})
+			{
+				report = new WeeklyReport();
+				report.ParseReport(text);
+				Assert.Equal("57.50-68.00", report.HeiferettesPrice);
+			}
 		}
 
 		[Fact]

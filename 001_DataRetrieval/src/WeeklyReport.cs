@@ -215,17 +215,18 @@ namespace DataRetrieval
 				{
 					if (endPos == -1)
 					{
-						// With no period left, the rest of the text becomes the last section,
-						// minus its final character.
-						endPos = contents.Length - 1;
+						// With no period left, the rest of the text becomes the last section.
+						endPos = contents.Length;
 					}
 					else
 					{
-						// This reads one character each side of the period, so a period at the
-						// very start or end of the text would index out of range.
-						while ((IsNumber(contents[endPos - 1]) && IsNumber(contents[endPos + 1])))
+						// A period at the very start or end of the text has no digit on that side,
+						// and a decimal point with no period after it ends the text's last section.
+						while (endPos > 0 && endPos < contents.Length - 1 && (IsNumber(contents[endPos - 1]) && IsNumber(contents[endPos + 1])))
 						{
 								endPos = contents.IndexOf('.', endPos + 1);
+								if (endPos == -1)
+									endPos = contents.Length;
 						}
 					}
 				}
