@@ -125,6 +125,11 @@ namespace Tests
 					Array.Find(lines, delegate(string line) {return line.StartsWith(delimiter + "850-900");}));
 				Assert.Equal(string.Join(delimiter, new string[] {"", "", "60.00-72.50", "58.00-66.00", "59.00-70.00", "57.50-68.00"}), lines[lines.Length - 2]);
 			}
+
+			// A class narrower than 50 lb takes one row, and the next class follows it.
+			WeeklyReport[] narrow = {new WeeklyReport()};
+			narrow[0].ParseReport("Feeder Steers: 200-240 lbs 125.00-134.00 250-300 lbs 120.00-128.00.");
+			Assert.Contains(",200-250,125.00-134.00\n,250-300,120.00-128.00\n", DataRetriever.CreateText(ref narrow, true));
 		}
 
 		[Fact]

@@ -396,8 +396,8 @@ namespace DataRetrieval
 										str += reports[i].FeederHeifersPrice[index[i]].ToString();
 								}
 								// Move to the next class only on the last row of the current one.
-								// A zero width keeps the index fixed.
-								if (numCols[i] == 1)
+								// A class narrower than 50 lb has width zero and takes one row.
+								if (numCols[i] <= 1)
 									++index[i];
 								
 								--numCols[i];
