@@ -77,19 +77,25 @@ namespace DataRetrieval
 					request.Timeout = timeOut;
 					request.UserAgent = agent;
 					response = (HttpWebResponse)request.GetResponse();
-					
-					s = response.GetResponseStream();
-					
-					int len = s.Read(buffer, 0, 1024);
-					while (len > 0)
+					try
 					{
-						// Decoding each 1024-byte chunk separately is correct for ASCII, because
-						// every byte stands alone.
-						str += enc.GetString(buffer, 0, len);
-						len = s.Read(buffer, 0, 1024);
+						s = response.GetResponseStream();
+						
+						int len = s.Read(buffer, 0, 1024);
+						while (len > 0)
+						{
+							// Decoding each 1024-byte chunk separately is correct for ASCII, because
+							// every byte stands alone.
+							str += enc.GetString(buffer, 0, len);
+							len = s.Read(buffer, 0, 1024);
+						}
+						s.Close();
 					}
-					s.Close();
-					response.Close();
+					finally
+					{
+						// A read that fails still gives its connection back.
+						response.Close();
+					}
 					
 					reports[i].ParseReport(str);
 				}

@@ -116,6 +116,10 @@ namespace DataRetrieval
 			}
 			catch
 			{ }
+			finally
+			{
+				software.Close();
+			}
 			return null;
 		}
 
@@ -135,6 +139,7 @@ namespace DataRetrieval
 				// on a clean profile.
 				RegistryKey software = lm.CreateSubKey(subKey);
 				software.SetValue(KeyName.ToUpper(), Value);
+				software.Close();
 				return true;
 			}
 			catch
