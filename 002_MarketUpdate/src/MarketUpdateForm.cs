@@ -324,6 +324,9 @@ namespace MarketUpdate
 		/// <param name="e"></param>
 		private void menuFileUpdate_Click(object sender, System.EventArgs e)
 		{
+			// Before the first load completes there is no page to replace; that load builds it.
+			if(Document == null)
+				return;
 			reports = null;
 			// Closing ends the current write stream, so the next write replaces the page instead
 			// of appending to it.
@@ -349,9 +352,6 @@ namespace MarketUpdate
 
 			if(save.ShowDialog(this) == DialogResult.OK)
 			{
-				// CreateText creates the file, or truncates it if it exists, as soon as the dialog
-				// returns OK.
-				StreamWriter SW = File.CreateText(save.FileName);
 				string toWrite = null;
 
 				// FilterIndex is 1-based and follows the order of the Filter string. The flag
@@ -374,6 +374,8 @@ namespace MarketUpdate
 					MessageBox.Show (this, "The file was not able to be saved.  Please try again.", String.Format("Error saving {0}", save.FileName), MessageBoxButtons.OKCancel, MessageBoxIcon.Error);
 					return;
 				}
+				// The file is created, or an existing one truncated, only once there is text for it.
+				StreamWriter SW = File.CreateText(save.FileName);
 				SW.WriteLine(toWrite);
 				SW.Close();
 			}
@@ -409,8 +411,10 @@ namespace MarketUpdate
 		/// <param name="e"></param>
 		private void menuFilePrint_Click(object sender, System.EventArgs e)
 		{
-			// Passing true shows the print dialog instead of printing at once.
-			Document.execCommand("Print", true, 0);
+			// Passing true shows the print dialog instead of printing at once. Before the first
+			// load completes there is no document to print.
+			if(Document != null)
+				Document.execCommand("Print", true, 0);
 		}
 
 		/// <summary>

@@ -433,10 +433,11 @@ namespace MarketUpdate
 
 			StateLED state = StateLED.eStateSuccess;
 			// Internet Explorer shows its own error pages from res: URLs, so a completed load is
-			// not by itself a success.
-			if(Document.url.StartsWith("res:") ||
+			// not by itself a success. Its error pages are HTML, so a load that gives no HTML
+			// document is not one of them.
+			if(Document != null && (Document.url.StartsWith("res:") ||
 				Document.title.CompareTo("Internet Explorer cannot display the webpage") == 0 ||
-				Document.protocol.CompareTo("Unknown Protocol") == 0)
+				Document.protocol.CompareTo("Unknown Protocol") == 0))
 			{
 				state = StateLED.eStateFailure;
 			}
@@ -453,6 +454,8 @@ namespace MarketUpdate
 					UpdateTest3(state);
 					break;
 			}
+			// Later loads belong to no test and change no indicator.
+			testNumber = TestNumber.eTestNone;
 		}
 
 		/// <summary>
