@@ -23,9 +23,9 @@ case "$1" in
 		# Mono keeps the user's registry under $HOME/.mono: the tests get a home of their own.
 		HOME=$(mktemp -d) http_proxy=$proxy xvfb-run -a dotnet test --no-build tests/Tests.csproj ;;
 	start)
-		dotnet build 002_MarketUpdate/MarketUpdate.csproj || exit 1
+		dotnet build MarketUpdate/MarketUpdate.csproj || exit 1
 		[ -n "$DISPLAY" ] || xvfb="xvfb-run -a"
-		http_proxy=$proxy $xvfb mono 002_MarketUpdate/bin/Debug/net48/MarketUpdate.exe ;;
+		http_proxy=$proxy $xvfb mono MarketUpdate/bin/Debug/net48/MarketUpdate.exe ;;
 	*)
 		echo "usage: bash run.sh test|start"; exit 2 ;;
 esac
