@@ -81,13 +81,13 @@ namespace DataRetrieval
 					{
 						s = response.GetResponseStream();
 						
-						int len = s.Read(buffer, 0, 1024);
+						int len = s.Read(buffer, 0, buffer.Length);
 						while (len > 0)
 						{
 							// Decoding each 1024-byte chunk separately is correct for ASCII, because
 							// every byte stands alone.
 							str += enc.GetString(buffer, 0, len);
-							len = s.Read(buffer, 0, 1024);
+							len = s.Read(buffer, 0, buffer.Length);
 						}
 						s.Close();
 					}
@@ -188,26 +188,26 @@ namespace DataRetrieval
 				for (int type=0; type<2; type++)
 				{
 					int[] index    = new int[reports.Length];
-					int[] numCols  = new int[reports.Length];
+					int[] numRows  = new int[reports.Length];
 					for (int i=0; i<reports.Length; i++)
-						index[i] = numCols[i] = 0;
+						index[i] = numRows[i] = 0;
 					
 					str += "      <tr><td colspan=" + (2 + numValidReports) + " class='titles'>";
 					str += ((type == 0) ? "Feeder Steers" : "Feeder Heifers");
 					str += "</td></tr>\n";
 					
-					int topPrice = 200;
+					int lowWeight = 200;
 					// Sixteen fixed rows of 50 lb each, from 200-250 up to 950-1000. Each report's
 					// classes are laid onto these rows.
-					for (int botPrice = 250; botPrice <= 1000; botPrice += 50)
+					for (int highWeight = 250; highWeight <= 1000; highWeight += 50)
 					{
-						str += "      <tr><td></td><td class='sizeinfo'>" + topPrice + "-" + botPrice + "</td>";
+						str += "      <tr><td></td><td class='sizeinfo'>" + lowWeight + "-" + highWeight + "</td>";
 
 						for (int i=0; i<reports.Length; i++)
 						{
 							if (reports[i] != null)
 							{
-								if (numCols[i] < 1)
+								if (numRows[i] < 1)
 								{
 									int start = 0;
 									int end   = 0;
@@ -229,13 +229,13 @@ namespace DataRetrieval
 									// The width of a class in 50 lb rows, e.g. 500-600 gives 2
 									// rows and a rowspan of 2. While the count stays above zero
 									// the column gets no new cell.
-									numCols[i] = ((end - start) / 50);
+									numRows[i] = ((end - start) / 50);
 									// A class 50 lb wide or less, or a report with no class left
 									// (0-0), gets a single plain cell.
-									if (numCols[i] <= 1)
+									if (numRows[i] <= 1)
 										str += "<td class='reportinfo'>";
 									else
-										str += "<td rowspan=" + numCols[i] + " class='reportinfo'>";
+										str += "<td rowspan=" + numRows[i] + " class='reportinfo'>";
 									
 									if (type == 0)
 									{
@@ -254,11 +254,11 @@ namespace DataRetrieval
 								// Decrements after every row, so a covered row adds no cell for
 								// this report. After a single-row class it drops to 0 or below, so
 								// the next row starts a new cell.
-								--numCols[i];
+								--numRows[i];
 							}
 						}
 						str += "</tr>\n";
-						topPrice += 50;
+						lowWeight += 50;
 					}
 				}
 				
@@ -349,27 +349,27 @@ namespace DataRetrieval
 						str += delimiter + (reports[i].ReceiptsLastYear);
 				str += "\n";
 				
-				for (int j=0; j<2; j++)
+				for (int type=0; type<2; type++)
 				{
 					int[] index    = new int[reports.Length];
-					int[] numCols  = new int[reports.Length];
+					int[] numRows  = new int[reports.Length];
 					for (int i=0; i<reports.Length; i++)
-						index[i] = numCols[i] = 0;
+						index[i] = numRows[i] = 0;
 					
-					str += ((j == 0) ? "Feeder Steers" : "Feeder Heifers");
+					str += ((type == 0) ? "Feeder Steers" : "Feeder Heifers");
 					str += "\n";
 					
-					int topPrice = 200;
-					for (int botPrice = 250; botPrice <= 1000; botPrice += 50)
+					int lowWeight = 200;
+					for (int highWeight = 250; highWeight <= 1000; highWeight += 50)
 					{
-						str += (delimiter + topPrice + "-" + botPrice);
+						str += (delimiter + lowWeight + "-" + highWeight);
 						for (int i=0; i<reports.Length; i++)
 						{
 							if (reports[i] != null)
 							{
 								int start = 0;
 								int end   = 0;
-								if (j == 0)
+								if (type == 0)
 								{
 									if (index[i] < reports[i].FeederSteersStart.Count)
 										start = int.Parse(reports[i].FeederSteersStart[index[i]].ToString());
@@ -386,12 +386,12 @@ namespace DataRetrieval
 								// A new class width is only read once the previous one is used up.
 								// The price repeats on every row the class covers, since text has
 								// no row spans.
-								if (numCols[i] < 1)
-									numCols[i] = ((end - start) / 50);
+								if (numRows[i] < 1)
+									numRows[i] = ((end - start) / 50);
 								
 								// Every report gets its cell, empty once its classes run out.
 								str += delimiter;
-								if (j == 0)
+								if (type == 0)
 								{
 									if (index[i] < reports[i].FeederSteersPrice.Count)
 										str += reports[i].FeederSteersPrice[index[i]].ToString();
@@ -403,14 +403,14 @@ namespace DataRetrieval
 								}
 								// Move to the next class only on the last row of the current one.
 								// A class narrower than 50 lb has width zero and takes one row.
-								if (numCols[i] <= 1)
+								if (numRows[i] <= 1)
 									++index[i];
 								
-								--numCols[i];
+								--numRows[i];
 							}
 						}
 						str += "\n";
-						topPrice += 50;
+						lowWeight += 50;
 					}
 				}
 				
