@@ -82,8 +82,7 @@ namespace DataRetrieval
 		/// <remarks>If no registry values are found the settings keep their defaults.</remarks>
 		public static void LoadProgramOptions()
 		{
-			string stringData = null;
-			stringData = Read(SHOW_LONG_DATE);
+			string stringData = Read(SHOW_LONG_DATE);
 			if (stringData != null)
 				showLongDate = Convert.ToBoolean(stringData);
 			stringData = Read(TIME_OUT);
@@ -104,8 +103,7 @@ namespace DataRetrieval
 		/// <returns>String value of the registry element found</returns>
 		private static string Read(string KeyName)
 		{
-			RegistryKey lm = Registry.CurrentUser;
-			RegistryKey software = lm.OpenSubKey(subKey);
+			RegistryKey software = Registry.CurrentUser.OpenSubKey(subKey);
 			if (software == null)
 				return null;
 			try
@@ -134,10 +132,9 @@ namespace DataRetrieval
 			try
 			{ 
 				// Setting
-				RegistryKey lm = Registry.CurrentUser;
 				// CreateSubKey opens the key, creating it first if needed, so the first save works
 				// on a clean profile.
-				RegistryKey software = lm.CreateSubKey(subKey);
+				RegistryKey software = Registry.CurrentUser.CreateSubKey(subKey);
 				software.SetValue(KeyName.ToUpper(), Value);
 				software.Close();
 				return true;
