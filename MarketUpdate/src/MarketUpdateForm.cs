@@ -31,8 +31,7 @@ namespace MarketUpdate
 			{
 				try
 				{
-					mshtml.IHTMLDocument2 document = (mshtml.IHTMLDocument2)webBrowser.Document;
-					return document;
+					return (mshtml.IHTMLDocument2)webBrowser.Document;
 				}
 				catch
 				{
@@ -398,8 +397,7 @@ namespace MarketUpdate
 		/// <param name="e"></param>
 		private void menuHelpAbout_Click(object sender, System.EventArgs e)
 		{
-			System.Reflection.Assembly myAssembly = Assembly.GetExecutingAssembly();
-			AboutDialog about = new AboutDialog(myAssembly);
+			AboutDialog about = new AboutDialog(Assembly.GetExecutingAssembly());
 
 			about.ShowDialog();
 		}

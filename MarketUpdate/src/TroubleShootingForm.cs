@@ -63,8 +63,7 @@ namespace MarketUpdate
 			{
 				try
 				{
-					mshtml.IHTMLDocument2 document = (mshtml.IHTMLDocument2)webBrowserTroubleshooting.Document;
-					return document;
+					return (mshtml.IHTMLDocument2)webBrowserTroubleshooting.Document;
 				}
 				catch
 				{
