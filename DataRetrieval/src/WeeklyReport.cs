@@ -213,21 +213,16 @@ namespace DataRetrieval
 				endPos = contents.IndexOf('.', strPos);
 				if (endPos != contents.Length)
 				{
+					// A period at the very start or end of the text has no digit on that side.
+					while (endPos > 0 && endPos < contents.Length - 1 && (IsNumber(contents[endPos - 1]) && IsNumber(contents[endPos + 1])))
+					{
+							endPos = contents.IndexOf('.', endPos + 1);
+					}
 					if (endPos == -1)
 					{
-						// With no period left, the rest of the text becomes the last section.
+						// With no period left, also after a decimal point, the rest of the text
+						// becomes the last section.
 						endPos = contents.Length;
-					}
-					else
-					{
-						// A period at the very start or end of the text has no digit on that side,
-						// and a decimal point with no period after it ends the text's last section.
-						while (endPos > 0 && endPos < contents.Length - 1 && (IsNumber(contents[endPos - 1]) && IsNumber(contents[endPos + 1])))
-						{
-								endPos = contents.IndexOf('.', endPos + 1);
-								if (endPos == -1)
-									endPos = contents.Length;
-						}
 					}
 				}
 			
